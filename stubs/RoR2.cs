@@ -35,11 +35,11 @@ namespace RoR2
         public string nameToken;
         public string unlockableName;
         public GameObject rootObject;
-        public GameObjectActivation[] gameObjectActivations = new GameObjectActivation[0];
+        public GameObjectActivation[] gameObjectActivations;
         public CharacterModel.RendererInfo[] rendererInfos = new CharacterModel.RendererInfo[0];
-        public MeshReplacement[] meshReplacements = new MeshReplacement[0];
-        public ProjectileGhostReplacement[] projectileGhostReplacements = new ProjectileGhostReplacement[0];
-        public MinionSkinReplacement[] minionSkinReplacements = new MinionSkinReplacement[0];
+        public MeshReplacement[] meshReplacements;
+        public ProjectileGhostReplacement[] projectileGhostReplacements;
+        public MinionSkinReplacement[] minionSkinReplacements;
 
         public struct GameObjectActivation { }
 
