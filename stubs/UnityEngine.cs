@@ -99,25 +99,23 @@ namespace UnityEngine
         public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
-    /// <summary>An asset bundle: here a text file that lists one asset path per line.</summary>
+    /// <summary>An asset bundle: here a text file that lists one asset path per line. It keeps the
+    /// stream it is loaded from and reads its list from it on each load, as the engine reads a
+    /// bundle while it is in use.</summary>
     public class AssetBundle : Object
     {
+        Stream stream;
         readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
-        public static AssetBundle LoadFromStream(Stream stream)
-        {
-            var bundle = new AssetBundle();
-            foreach (var line in new StreamReader(stream).ReadToEnd().Split('\n'))
-                if (line.Trim().Length > 0) bundle.assets[line.Trim()] = null;
-            return bundle;
-        }
+        public static AssetBundle LoadFromStream(Stream stream) => new AssetBundle { stream = stream };
 
         /// <summary>A blank asset named after its file, made once; null when the bundle does not list the path.</summary>
         public T LoadAsset<T>(string path) where T : Object
         {
-            if (!assets.TryGetValue(path, out var asset)) return null;
-            if (asset == null)
+            if (!assets.TryGetValue(path, out var asset))
             {
+                stream.Position = 0;
+                if (!new StreamReader(stream).ReadToEnd().Split('\n').Any(line => line.Trim() == path)) return null;
                 assets[path] = asset = (Object)Activator.CreateInstance(typeof(T));
                 asset.name = Path.GetFileNameWithoutExtension(path);
             }
