@@ -28,11 +28,10 @@ namespace HaydeeSkinCommando
             // The resource name is the default namespace plus the embedded file name. If it does
             // not match, GetManifestResourceStream returns null, and the LoadFromStream call that
             // follows then has no bundle to load.
-            using (var assetStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("HaydeeSkinCommando.haydeecommandobundle"))
+            var assetStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("HaydeeSkinCommando.haydeecommandobundle");
             {
-                // LoadFromStream reads from the stream while the bundle is being used. Disposing
-                // the stream at the end of this using block is done on the assumption that the
-                // loaded bundle no longer needs it.
+                // LoadFromStream reads from the stream while the bundle is being used, so the
+                // stream is left open for as long as the bundle is loaded.
                 var assetBundle = AssetBundle.LoadFromStream(assetStream);
                 // The "@HaydeeSkinCommando" prefix registered here is the same prefix used by
                 // every Resources.Load path below. If either side is renamed, those loads return
