@@ -29,15 +29,13 @@ namespace HaydeeSkinCommando
             // not match, GetManifestResourceStream returns null, and the LoadFromStream call that
             // follows then has no bundle to load.
             var assetStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("HaydeeSkinCommando.haydeecommandobundle");
-            {
-                // LoadFromStream reads from the stream while the bundle is being used, so the
-                // stream is left open for as long as the bundle is loaded.
-                var assetBundle = AssetBundle.LoadFromStream(assetStream);
-                // The "@HaydeeSkinCommando" prefix registered here is the same prefix used by
-                // every Resources.Load path below. If either side is renamed, those loads return
-                // null.
-                ResourcesAPI.AddProvider(new AssetBundleResourcesProvider("@HaydeeSkinCommando", assetBundle));
-            }
+            // LoadFromStream reads from the stream while the bundle is being used, so the
+            // stream is left open for as long as the bundle is loaded.
+            var assetBundle = AssetBundle.LoadFromStream(assetStream);
+            // The "@HaydeeSkinCommando" prefix registered here is the same prefix used by
+            // every Resources.Load path below. If either side is renamed, those loads return
+            // null.
+            ResourcesAPI.AddProvider(new AssetBundleResourcesProvider("@HaydeeSkinCommando", assetBundle));
 
             // The skins are built inside this hook, after orig() has run.
             // SurvivorCatalog.GetSurvivorDef and the body prefab it returns are only meant to be
