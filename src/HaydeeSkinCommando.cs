@@ -74,7 +74,7 @@ namespace HaydeeSkinCommando
             // Passing true includes inactive renderers. The fixed indices used below (0 and 1 for
             // the pistol renderers, 2 for the body) assume this exact child order in the body
             // prefab.
-            var rendererInfos = bodyPrefab.GetComponentsInChildren<Renderer>(true);
+            var renderers = bodyPrefab.GetComponentsInChildren<Renderer>(true);
             // The controller's GameObject becomes RootObject. The skin's renderer references are
             // resolved relative to it, so they must be children of this object.
             var skinController = bodyPrefab.GetComponentInChildren<ModelSkinController>();
@@ -103,21 +103,21 @@ namespace HaydeeSkinCommando
                         defaultMaterial = Resources.Load<Material>("@HaydeeSkinCommando:Assets/Imported/Haydee/Suit_D.mat"),
                         defaultShadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On,
                         ignoreOverlays = false,
-                        renderer = rendererInfos[2]
+                        renderer = renderers[2]
                     },
                     new CharacterModel.RendererInfo
                     {
                         defaultMaterial = Resources.Load<Material>("@HaydeeSkinCommando:Assets/Imported/Haydee/Pistol.mat"),
                         defaultShadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On,
                         ignoreOverlays = false,
-                        renderer = rendererInfos[0]
+                        renderer = renderers[0]
                     },
                     new CharacterModel.RendererInfo
                     {
                         defaultMaterial = Resources.Load<Material>("@HaydeeSkinCommando:Assets/Imported/Haydee/Pistol.mat"),
                         defaultShadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On,
                         ignoreOverlays = false,
-                        renderer = rendererInfos[1]
+                        renderer = renderers[1]
                     }
                 },
                 MeshReplacements = new SkinDef.MeshReplacement[]
@@ -128,17 +128,17 @@ namespace HaydeeSkinCommando
                         // mesh is the same across all three variants, and each variant differs
                         // only in its suit material.
                         mesh = Resources.Load<Mesh>("@HaydeeSkinCommando:Assets/Imported/Haydee/HaydeeCommando.mesh"),
-                        renderer = rendererInfos[2]
+                        renderer = renderers[2]
                     },
                     new SkinDef.MeshReplacement
                     {
                         mesh = Resources.Load<Mesh>("@HaydeeSkinCommando:Assets/Imported/Haydee/HaydeePistol.mesh"),
-                        renderer = rendererInfos[0]
+                        renderer = renderers[0]
                     },
                     new SkinDef.MeshReplacement
                     {
                         mesh = Resources.Load<Mesh>("@HaydeeSkinCommando:Assets/Imported/Haydee/HaydeePistol.mesh"),
-                        renderer = rendererInfos[1]
+                        renderer = renderers[1]
                     }
                 },
                 ProjectileGhostReplacements = new SkinDef.ProjectileGhostReplacement[]
@@ -173,7 +173,7 @@ namespace HaydeeSkinCommando
             // Adding the loadout item
             var survivorDef = SurvivorCatalog.GetSurvivorDef(SurvivorIndex.Commando);
             var bodyPrefab = survivorDef.bodyPrefab;
-            var rendererInfos = bodyPrefab.GetComponentsInChildren<Renderer>(true);
+            var renderers = bodyPrefab.GetComponentsInChildren<Renderer>(true);
             var skinController = bodyPrefab.GetComponentInChildren<ModelSkinController>();
             var rootObject = skinController.gameObject;
             var skinDefInfo = new LoadoutAPI.SkinDefInfo
@@ -197,21 +197,21 @@ namespace HaydeeSkinCommando
                         defaultMaterial = Resources.Load<Material>("@HaydeeSkinCommando:Assets/Imported/Haydee/Suit_H.mat"),
                         defaultShadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On,
                         ignoreOverlays = false,
-                        renderer = rendererInfos[2]
+                        renderer = renderers[2]
                     },
                     new CharacterModel.RendererInfo
                     {
                         defaultMaterial = Resources.Load<Material>("@HaydeeSkinCommando:Assets/Imported/Haydee/Pistol.mat"),
                         defaultShadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On,
                         ignoreOverlays = false,
-                        renderer = rendererInfos[0]
+                        renderer = renderers[0]
                     },
                     new CharacterModel.RendererInfo
                     {
                         defaultMaterial = Resources.Load<Material>("@HaydeeSkinCommando:Assets/Imported/Haydee/Pistol.mat"),
                         defaultShadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On,
                         ignoreOverlays = false,
-                        renderer = rendererInfos[1]
+                        renderer = renderers[1]
                     }
                 },
                 MeshReplacements = new SkinDef.MeshReplacement[]
@@ -219,17 +219,17 @@ namespace HaydeeSkinCommando
                     new SkinDef.MeshReplacement
                     {
                         mesh = Resources.Load<Mesh>("@HaydeeSkinCommando:Assets/Imported/Haydee/HaydeeCommando.mesh"),
-                        renderer = rendererInfos[2]
+                        renderer = renderers[2]
                     },
                     new SkinDef.MeshReplacement
                     {
                         mesh = Resources.Load<Mesh>("@HaydeeSkinCommando:Assets/Imported/Haydee/HaydeePistol.mesh"),
-                        renderer = rendererInfos[0]
+                        renderer = renderers[0]
                     },
                     new SkinDef.MeshReplacement
                     {
                         mesh = Resources.Load<Mesh>("@HaydeeSkinCommando:Assets/Imported/Haydee/HaydeePistol.mesh"),
-                        renderer = rendererInfos[1]
+                        renderer = renderers[1]
                     }
                 },
                 ProjectileGhostReplacements = new SkinDef.ProjectileGhostReplacement[]
@@ -259,7 +259,7 @@ namespace HaydeeSkinCommando
             // Adding the loadout item
             var survivorDef = SurvivorCatalog.GetSurvivorDef(SurvivorIndex.Commando);
             var bodyPrefab = survivorDef.bodyPrefab;
-            var rendererInfos = bodyPrefab.GetComponentsInChildren<Renderer>(true);
+            var renderers = bodyPrefab.GetComponentsInChildren<Renderer>(true);
             var skinController = bodyPrefab.GetComponentInChildren<ModelSkinController>();
             var rootObject = skinController.gameObject;
             var skinDefInfo = new LoadoutAPI.SkinDefInfo
@@ -283,21 +283,21 @@ namespace HaydeeSkinCommando
                         defaultMaterial = Resources.Load<Material>("@HaydeeSkinCommando:Assets/Imported/Haydee/Suit_W.mat"),
                         defaultShadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On,
                         ignoreOverlays = false,
-                        renderer = rendererInfos[2]
+                        renderer = renderers[2]
                     },
                     new CharacterModel.RendererInfo
                     {
                         defaultMaterial = Resources.Load<Material>("@HaydeeSkinCommando:Assets/Imported/Haydee/Pistol.mat"),
                         defaultShadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On,
                         ignoreOverlays = false,
-                        renderer = rendererInfos[0]
+                        renderer = renderers[0]
                     },
                     new CharacterModel.RendererInfo
                     {
                         defaultMaterial = Resources.Load<Material>("@HaydeeSkinCommando:Assets/Imported/Haydee/Pistol.mat"),
                         defaultShadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On,
                         ignoreOverlays = false,
-                        renderer = rendererInfos[1]
+                        renderer = renderers[1]
                     }
                 },
                 MeshReplacements = new SkinDef.MeshReplacement[]
@@ -305,17 +305,17 @@ namespace HaydeeSkinCommando
                     new SkinDef.MeshReplacement
                     {
                         mesh = Resources.Load<Mesh>("@HaydeeSkinCommando:Assets/Imported/Haydee/HaydeeCommando.mesh"),
-                        renderer = rendererInfos[2]
+                        renderer = renderers[2]
                     },
                     new SkinDef.MeshReplacement
                     {
                         mesh = Resources.Load<Mesh>("@HaydeeSkinCommando:Assets/Imported/Haydee/HaydeePistol.mesh"),
-                        renderer = rendererInfos[0]
+                        renderer = renderers[0]
                     },
                     new SkinDef.MeshReplacement
                     {
                         mesh = Resources.Load<Mesh>("@HaydeeSkinCommando:Assets/Imported/Haydee/HaydeePistol.mesh"),
-                        renderer = rendererInfos[1]
+                        renderer = renderers[1]
                     }
                 },
                 ProjectileGhostReplacements = new SkinDef.ProjectileGhostReplacement[]
