@@ -124,8 +124,8 @@ namespace HaydeeSkinCommando
                 {
                     new SkinDef.MeshReplacement
                     {
-                        // Both pistol renderers share one mesh and one material. Only the body
-                        // mesh is the same across all three variants, and each variant differs
+                        // Both pistol renderers share one mesh and one material. All the
+                        // meshes are the same across the three variants, and each variant differs
                         // only in its suit material.
                         mesh = Resources.Load<Mesh>("@HaydeeSkinCommando:Assets/Imported/Haydee/HaydeeCommando.mesh"),
                         renderer = renderers[2]
